@@ -1,0 +1,4 @@
+/// <summary>
+/// Takes a single string parameter and returns nothing.
+/// </summary>
+public delegate void ExampleDelegate(string parameter);
