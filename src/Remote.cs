@@ -165,8 +165,6 @@ public class Remote : MonoBehaviour
             }
             else // MINE
             {
-                // Bring to front
-                t.GetComponent<RectTransform>().SetSiblingIndex(t.GetComponent<RectTransform>().parent.childCount - 3);
                 // Set SCREEN video
                 tmpClip = ar.film;
                 Ecran.GetComponent<VideoPlayer>().clip = ar.film;
@@ -181,6 +179,10 @@ public class Remote : MonoBehaviour
                 Ecran.GetComponent<video>().visible = true;
             }
         }
+
+        // Bring to front
+        // (after the loop, which puts the others back in their own slots)
+        t.GetComponent<RectTransform>().SetSiblingIndex(t.GetComponent<RectTransform>().parent.childCount - 3);
 
         // Set meta inti cartouche
         string[] spl = ar.Nom.Split('+');
