@@ -29,7 +29,7 @@ namespace UnityEngine
         }
 
         /// <summary>The scene's objects, each before its children, in order.</summary>
-        public static IEnumerable<GameObject> Objects() => roots.ToList().SelectMany(Tree);
+        public static IEnumerable<GameObject> Objects() => roots.SelectMany(Tree);
 
         static IEnumerable<GameObject> Tree(GameObject o) =>
             Enumerable.Range(0, o.transform.childCount).SelectMany(i => Tree(o.transform.GetChild(i).gameObject)).Prepend(o);
