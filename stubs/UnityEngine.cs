@@ -59,7 +59,6 @@ namespace UnityEngine
                 coroutines.Remove(due);
                 Run(due.routine);
             }
-            Input.down = new KeyCode[0];
         }
 
         static void Call(MonoBehaviour script, string method) =>
