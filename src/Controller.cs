@@ -123,13 +123,13 @@ public class Controller : MonoBehaviour
     }
 
     /// <summary>
-    /// Restores the tile to normal scale and colours; n + 1 puts it back in its own sibling slot,
+    /// Restores the tile to its initial scale and colours; n + 1 puts it back in its own sibling slot,
     /// matching showAnimal.
     /// </summary>
     public void hideMe(int n)
     {
         moveSpeed = remoteScript.moveSpeedNormal;
-        actualScale = new Vector3(1, 1, 1);
+        actualScale = initScale;
         actualPosition = initPosition;
         imgBtnColor = imgBtnColorOrig;
         imgBgColor = imgBgColorOrig;

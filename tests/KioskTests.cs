@@ -127,6 +127,7 @@ public class KioskTests
     [Fact]
     public void Return_BringsTheTilesBackInTurn_AndRestartsTheBackground()
     {
+        Get<Transform>("Lion").localScale = new Vector3(0.8f, 0.8f, 0.8f);
         Do("wait 1", "click Lion", "wait 5", "click RETOUR", "wait 0.06");
         Assert.Equal(0, remote.state);
         Assert.False(Get<Button>("Grand+Duc").interactable);
@@ -138,7 +139,7 @@ public class KioskTests
         Transform lion = Get<Transform>("Lion");
         Assert.Same(lion, lion.parent.GetChild(1));
         Do("wait 3");
-        Assert.Equal(1, lion.localScale.x, 0.01f);
+        Assert.Equal(0.8f, lion.localScale.x, 0.01f);
         Assert.Equal(-200, lion.localPosition.x, 0.1f);
         Assert.Equal(1, Alpha("Lion"), 0.01f);
         Assert.All(remote.Animaux, tile => Assert.True(tile.GetComponent<Button>().interactable));
