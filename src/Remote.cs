@@ -53,8 +53,8 @@ public class Remote : MonoBehaviour
         // Animate TILE
         for(int k = 0; k < Animaux.Length; k++)
         {
-            // Staggers tile reveals by 0.1 s each so they appear one after another.
-            StartCoroutine(showAnimal(k * 0.1f, k));
+            // Staggers tile reveals by tempoTile seconds each so they appear one after another.
+            StartCoroutine(showAnimal(k * tempoTile, k));
         }
 
         isInteractable = true;
