@@ -280,17 +280,17 @@ public class Remote : MonoBehaviour
         }
     }
 
-    private IEnumerator hideAnimal(float i, int n)
+    private IEnumerator hideAnimal(float delay, int n)
     {
         // Reorders immediately but hides after the delay; showAnimal reorders after the delay.
         Animaux[n].GetComponent<RectTransform>().SetSiblingIndex(n + 1);
-        yield return new WaitForSeconds(i);
+        yield return new WaitForSeconds(delay);
         Animaux[n].GetComponent<Controller>().hideTile();
     }
 
-    private IEnumerator showAnimal(float i, int n)
+    private IEnumerator showAnimal(float delay, int n)
     {
-        yield return new WaitForSeconds(i);
+        yield return new WaitForSeconds(delay);
         Animaux[n].GetComponent<RectTransform>().SetSiblingIndex(n + 1);
         Animaux[n].GetComponent<Controller>().showTile();
     }
@@ -302,9 +302,9 @@ public class Remote : MonoBehaviour
         state = 1;
     }
 
-    private IEnumerator releaseInteraction(float i)
+    private IEnumerator releaseInteraction(float delay)
     {
-        yield return new WaitForSeconds(i);
+        yield return new WaitForSeconds(delay);
         isInteractable = true;
     }
 }

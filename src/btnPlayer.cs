@@ -14,7 +14,7 @@ public class btnPlayer : MonoBehaviour
     public float actualPlay;
     public float remainingTime = 60.0F;
 
-    Image BGColor;
+    Image BGImage;
     Button BGButton;
 
     RectTransform LOADER;
@@ -25,7 +25,7 @@ public class btnPlayer : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        BGColor = gameObject.transform.Find("BG").gameObject.GetComponent<Image>();
+        BGImage = gameObject.transform.Find("BG").gameObject.GetComponent<Image>();
         BGButton = GetComponent<Button>();
         remainingTime = 60;
         LOADER = transform.Find("LOADER").GetComponent<RectTransform>();
@@ -60,7 +60,7 @@ public class btnPlayer : MonoBehaviour
                 clipLength = 0;
             }
 
-            BGColor.color = new Color32(255, 255, 255, 255);
+            BGImage.color = new Color32(255, 255, 255, 255);
             LOADER.transform.localPosition = new Vector3(toRight, 0, 0);
 
             // Still positive only when playback ran to the end in state 2, so finishClip runs once
@@ -98,7 +98,7 @@ public class btnPlayer : MonoBehaviour
             BGButton.interactable = false;
 
             // Before play, on the right
-            BGColor.color = new Color32(255, 255, 255, 100);
+            BGImage.color = new Color32(255, 255, 255, 100);
 
             float newLocalX = 0;
             if (clipLength > 0)

@@ -61,19 +61,19 @@ public class galerie : MonoBehaviour
         // which the flag switches to fade in.
         if (opacityImg == 0 && imgDest.color.a >= 0)
         {
-            float opacitySpeed = colorImg.a;
+            float opacity = colorImg.a;
 
-            opacitySpeed -= Time.deltaTime * speedTransition;
+            opacity -= Time.deltaTime * speedTransition;
 
-            if (opacitySpeed <= 0)
+            if (opacity <= 0)
             {
-                opacitySpeed = 0;
+                opacity = 0;
                 imgDest.GetComponent<Image>().sprite = item[actual].Image;
                 textDest.GetComponent<Text>().text = item[actual].Desc;
                 opacityImg = 1;
             }
 
-            colorImg.a = opacitySpeed;
+            colorImg.a = opacity;
             imgDest.color = colorImg;
 
             // The caption fades only when opacityText is 0, i.e. when the description differs from
@@ -81,10 +81,10 @@ public class galerie : MonoBehaviour
             if (opacityText == 0)
             {
                 colorText = textDest.color;
-                colorText.a = opacitySpeed;
+                colorText.a = opacity;
                 textDest.color = colorText;
 
-                if (opacitySpeed == 0)
+                if (opacity == 0)
                 {
                     opacityText = 1;
                 }
@@ -92,16 +92,16 @@ public class galerie : MonoBehaviour
         }
         else if (opacityImg == 1 && imgDest.color.a <= 1)
         {
-            float opacitySpeed = colorImg.a;
+            float opacity = colorImg.a;
 
-            opacitySpeed += Time.deltaTime * speedTransition;
+            opacity += Time.deltaTime * speedTransition;
 
-            if (opacitySpeed > 1)
+            if (opacity > 1)
             {
-                opacitySpeed = 1;
+                opacity = 1;
             }
 
-            colorImg.a = opacitySpeed;
+            colorImg.a = opacity;
             imgDest.color = colorImg;
 
             colorText = textDest.color;
@@ -110,7 +110,7 @@ public class galerie : MonoBehaviour
             // during image swaps.
             if (colorText.a < 1)
             {
-                colorText.a = opacitySpeed;
+                colorText.a = opacity;
                 textDest.color = colorText;
             }
         }

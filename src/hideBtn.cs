@@ -21,19 +21,19 @@ public class hideBtn : MonoBehaviour
     {
         if ((this.Remote.state == 0) && (img.color.a < 1))
         {
-            Color newAlpha = img.color;
-            float val = newAlpha.a + Time.deltaTime;
+            Color newColor = img.color;
+            float val = newColor.a + Time.deltaTime;
             if (val > 1) { val = 1; }
-            newAlpha.a = val;
-            img.color = newAlpha;
+            newColor.a = val;
+            img.color = newColor;
         }
         else if ((this.Remote.state != 0) && (img.color.a > 0))
         {
-            Color newAlpha = img.color;
-            float val = newAlpha.a - Time.deltaTime;
+            Color newColor = img.color;
+            float val = newColor.a - Time.deltaTime;
             if (val < 0) { val = 0; }
-            newAlpha.a = val;
-            img.color = newAlpha;
+            newColor.a = val;
+            img.color = newColor;
         }
     }
 }
