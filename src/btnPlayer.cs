@@ -68,7 +68,7 @@ public class btnPlayer : MonoBehaviour
             if(clipLength > 0) // état 2 > état 1 Auto
             {
                 // Auto close
-                remoteScript.GetComponent<Remote>().finishClip();
+                remoteScript.finishClip();
                 waitingForReset = true;
                 clipLength = 0;
             }
@@ -84,7 +84,7 @@ public class btnPlayer : MonoBehaviour
                     remainingTime = 60;
                     // After 60 idle seconds at the end of a clip, the kiosk goes back to the home
                     // screen.
-                    remoteScript.GetComponent<Remote>().clickReturn();
+                    remoteScript.clickReturn();
                 }
             }
 

@@ -68,8 +68,8 @@ public class galerie : MonoBehaviour
             if (opacity <= 0)
             {
                 opacity = 0;
-                imgDest.GetComponent<Image>().sprite = item[actual].Image;
-                textDest.GetComponent<Text>().text = item[actual].Desc;
+                imgDest.sprite = item[actual].Image;
+                textDest.text = item[actual].Desc;
                 opacityImg = 1;
             }
 
