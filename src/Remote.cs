@@ -151,7 +151,7 @@ public class Remote : MonoBehaviour
         // longer receive clicks.
         fondClick.raycastTarget = true;
 
-        Controller ar = t.GetComponent<Controller>();
+        Controller controller = t.GetComponent<Controller>();
 
         // Animate TILE
         for (int k = 0; k < Animaux.Length; k++)
@@ -166,14 +166,14 @@ public class Remote : MonoBehaviour
             else // MINE
             {
                 // Set SCREEN video
-                tmpClip = ar.film;
-                Ecran.GetComponent<VideoPlayer>().clip = ar.film;
+                tmpClip = controller.film;
+                Ecran.GetComponent<VideoPlayer>().clip = controller.film;
                 Ecran.GetComponent<VideoPlayer>().isLooping = false;
                 Ecran.GetComponent<VideoPlayer>().Play();
 
                 // Seeds the replay progress bar with the clip length so it tracks this playback
                 // and auto-closes at its end.
-                Btns.transform.Find("REJOUER").GetComponent<btnPlayer>().clipLength = (float)ar.film.length;
+                Btns.transform.Find("REJOUER").GetComponent<btnPlayer>().clipLength = (float)controller.film.length;
                 Btns.transform.Find("REJOUER").GetComponent<btnPlayer>().actualPlay = 0.0f;
 
                 Ecran.GetComponent<video>().visible = true;
@@ -185,7 +185,7 @@ public class Remote : MonoBehaviour
         t.GetComponent<RectTransform>().SetSiblingIndex(t.GetComponent<RectTransform>().parent.childCount - 3);
 
         // Set meta inti cartouche
-        string[] spl = ar.Nom.Split('+');
+        string[] spl = controller.Nom.Split('+');
         string nameAnimal = "";
         for(int i = 0; i < spl.Length; i++)
         {
@@ -196,17 +196,17 @@ public class Remote : MonoBehaviour
             nameAnimal += spl[i];
         }
         Cartouche.transform.Find("TITRE").GetComponent<Text>().text = nameAnimal;
-        Cartouche.transform.Find("PAR").GetComponent<Text>().text = ar.Par;
+        Cartouche.transform.Find("PAR").GetComponent<Text>().text = controller.Par;
         // Rich-text tags colour and size each section heading of the info card.
         Cartouche.transform.Find("INFOS").GetComponent<Text>().text =
                 "<color=#4F9594><size=16>HABITAT</size></color>\r\n"
-                + ar.Habitat
+                + controller.Habitat
                 + "\r\n\r\n<color=#4F9594><size=16>ALIMENTATION</size></color>\r\n"
-                + ar.Alimentation
+                + controller.Alimentation
                 + "\r\n\r\n<color=#4F9594><size=16>DÉPLACEMENT</size></color>\r\n"
-                + ar.Deplacement
+                + controller.Deplacement
                 + "\r\n\r\n<color=#4F9594><size=16>OBSERVATIONS</size></color>\r\n"
-                + ar.Observations;
+                + controller.Observations;
 
         // Show CARTOUCHE UI
         Cartouche.GetComponent<Animation>().Play(cartoucheShow);
