@@ -61,7 +61,7 @@ public class btnPlayer : MonoBehaviour
             }
 
             BGImage.color = new Color32(255, 255, 255, 255);
-            LOADER.transform.localPosition = new Vector3(toRight, 0, 0);
+            LOADER.localPosition = new Vector3(toRight, 0, 0);
 
             // Still positive only when playback ran to the end in state 2, so finishClip runs once
             // and clipLength is zeroed after.
@@ -110,7 +110,7 @@ public class btnPlayer : MonoBehaviour
             {
                 newLocalX = toRight;
             }
-            LOADER.transform.localPosition = new Vector3(newLocalX, 0, 0);
+            LOADER.localPosition = new Vector3(newLocalX, 0, 0);
         }
     }
 }
